@@ -152,8 +152,7 @@ namespace SoftwareUpdateUtility
                             int iAlphaCompValue = cCurrentVerComp.CompareTo(cUpdatedVerComp);
                             if (iAlphaCompValue < 0) return eVersionCompareResult.Newer;
                             if (iAlphaCompValue > 0) return eVersionCompareResult.Older;
-                            // Same is returned here without looking at any later parts.
-                            if (iAlphaCompValue == 0) return eVersionCompareResult.Same;
+                            if (iAlphaCompValue == 0) continue;
                         }
                         else
                         {
