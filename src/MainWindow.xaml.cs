@@ -642,12 +642,14 @@ namespace SoftwareUpdateUtility
         private void SendRequestServerInfo()
         {
             this.SetEnableUI(UI_STATUS.REQUEST_INFO);
-            (new Thread(() =>
+            Thread thread = new Thread(() =>
             {
                 App.Log(LogLevel.Info, MainWindow.TAG, "[SendRequestServerInfo] Call RequestServerInfoAsync().");
                 this.mDownloader.RequestServerInfoAsync();
                 App.Log(LogLevel.Info, MainWindow.TAG, "[SendRequestServerInfo] Accepted RequestServerInfoAsync().");
-            })).Start();
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
             this.SendRequestHistory();
         }
         
@@ -694,12 +696,14 @@ namespace SoftwareUpdateUtility
             if (this.mServerInfo != null)
             {
                 this.SetEnableUI(UI_STATUS.REQUEST_INFO);
-                (new Thread(() =>
+                Thread thread = new Thread(() =>
                 {
                     App.Log(LogLevel.Info, MainWindow.TAG, "[SendRequestSoftwareList] Call RequestSoftwareInfoAsync(). URL = " + this.mServerInfo.p_szServerUrl);
                     this.mDownloader.RequestSoftwareInfoAsync(this.mServerInfo.p_szServerUrl, this.mServerInfo.p_szUpdateDate);
                     App.Log(LogLevel.Info, MainWindow.TAG, "[SendRequestSoftwareList] Accepted. RequestSoftwareInfoAsync()");
-                })).Start();
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
             }
         }
 
