@@ -363,7 +363,14 @@ namespace SoftwareUpdateUtility
                 bool isAuthReady = true;
                 if (IsAuthInfoNeeded(softList) && m_cc == null)
                 {
-                    isAuthReady = GetCookieForSecureServer();
+                    try
+                    {
+                        isAuthReady = GetCookieForSecureServer();
+                    }
+                    catch (Exception)
+                    {
+                        isAuthReady = false;
+                    }
                 }
 
                 if (!isAuthReady)
@@ -563,7 +570,7 @@ namespace SoftwareUpdateUtility
                 Uri uri = new Uri(targetKeyValSoft.Value.p_szDownloadUrl);  //ソフトウェアのURL
 
                 // 保存時テンポラリファイル名、パス作成
-                string tempFileName = Path.GetFileName(uri.AbsolutePath);
+                string tempFileName = Path.GetFileName(Uri.UnescapeDataString(uri.AbsolutePath));
                 string tempFileNameWithSuffix = MakeTempFileName(tempFileName);
                 string tempFileDestinatonFilePath = Path.Combine(GetDownloadTempFolderPath(), tempFileNameWithSuffix);
                 Console.WriteLine(targetKeyValSoft.Value.p_szDisplayName + " - uri: " + uri.ToString() + " --> " + tempFileDestinatonFilePath);

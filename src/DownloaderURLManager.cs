@@ -9,15 +9,15 @@ namespace SoftwareUpdateUtility
     {
         private static List<LocationConfig> m_locConfig = new List<LocationConfig>();
 
-        public const string szServerUrlJapan = "http://www.vendor.example/business/lcd-display/support/download/tdd/Japan/";
-		public const string szServerUrlUS = "http://www.vendor.example/business/lcd-display/support/download/tdd/US/";
-		public const string szServerUrlChina = "http://www.vendor.example/business/lcd-display/support/download/tdd/China/";
+        public const string szServerUrlJapan = "https://www.vendor.example/business/lcd-display/support/download/tdd/Japan/";
+		public const string szServerUrlUS = "https://www.vendor.example/business/lcd-display/support/download/tdd/US/";
+		public const string szServerUrlChina = "https://www.vendor.example/business/lcd-display/support/download/tdd/China/";
 
-        public const string szServerUrlEurope = "http://fwdl01.vendor-eu.example/fwdl/idp/tdd/Europe/";
-        public const string szServerUrlAustralia = "http://www.vendor.example/business/lcd-display/support/download/tdd/Australia/";
-        public const string szServerUrlAsia = "http://www.vendor.example/business/lcd-display/support/download/tdd/Asia/";
-        public const string szServerUrlMEA = "http://fwdl01.vendor-eu.example/fwdl/idp/tdd/MiddleEastAndAfrica/";
-        public const string szServerUrlHongKong = "http://www.vendor.example/business/lcd-display/support/download/tdd/HongKong/";
+        public const string szServerUrlEurope = "https://fwdl01.vendor-eu.example/fwdl/idp/tdd/Europe/";
+        public const string szServerUrlAustralia = "https://www.vendor.example/business/lcd-display/support/download/tdd/Australia/";
+        public const string szServerUrlAsia = "https://www.vendor.example/business/lcd-display/support/download/tdd/Asia/";
+        public const string szServerUrlMEA = "https://fwdl01.vendor-eu.example/fwdl/idp/tdd/MiddleEastAndAfrica/";
+        public const string szServerUrlHongKong = "https://www.vendor.example/business/lcd-display/support/download/tdd/HongKong/";
 
         private const string TAG = "DLman";
 

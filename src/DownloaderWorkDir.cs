@@ -182,11 +182,11 @@ namespace SoftwareUpdateUtility
 					InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
 					PropagationFlags.InheritOnly, AccessControlType.Allow));
 
-				// Add full control rule for users
+				// Add read rule for users
 				dirSecurity.AddAccessRule(new FileSystemAccessRule(
-					new NTAccount("Users"), FileSystemRights.FullControl, AccessControlType.Allow));
+					new NTAccount("Users"), FileSystemRights.ReadAndExecute, AccessControlType.Allow));
 				dirSecurity.AddAccessRule(new FileSystemAccessRule(
-					new NTAccount("Users"), FileSystemRights.FullControl,
+					new NTAccount("Users"), FileSystemRights.ReadAndExecute,
 					InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
 					PropagationFlags.InheritOnly, AccessControlType.Allow));
 

@@ -79,7 +79,9 @@ namespace SoftwareUpdateUtility
 
         public object Clone()
         {
-            return this.MemberwiseClone();
+            FilterSetting clone = (FilterSetting)this.MemberwiseClone();
+            clone.mCheckedProductName = new List<string>(this.mCheckedProductName);
+            return clone;
         }
 
         FilterInfo mFilterInfo = new FilterInfo();

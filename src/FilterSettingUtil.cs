@@ -18,7 +18,7 @@ namespace SoftwareUpdateUtility
             {
 				if(CurrentFilterSetting != null)
 				{
-					return CurrentFilterSetting;
+					return (FilterSetting)CurrentFilterSetting.Clone();
 				}
 				GetFilterSettingFromFile();
                 return (FilterSetting)CurrentFilterSetting.Clone();

@@ -29,6 +29,7 @@ namespace SoftwareUpdateUtility
             p_szJa_JP = string.Empty;
             p_szEn_US = string.Empty;
             p_szZh_CN = string.Empty;
+            p_szRu_RU = string.Empty;
             p_szEs_ES = string.Empty;
             p_szFr_FR = string.Empty;
             p_szDe_DE = string.Empty;

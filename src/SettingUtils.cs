@@ -125,11 +125,12 @@ namespace SoftwareUpdateUtility
 
 			if (key != null)
 			{
-				// The key is not closed on this path or on the return below.
 				if (key.GetValue(KEY_DL_FOLDER_PATH) != null)
 				{
+					key.Close();
 					return true;
 				}
+				key.Close();
 			}
 
 			return false;
