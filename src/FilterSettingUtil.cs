@@ -16,11 +16,10 @@ namespace SoftwareUpdateUtility
         {
 			lock (FilterSettingLock)
             {
-				if(CurrentFilterSetting != null)
+				if(CurrentFilterSetting == null)
 				{
-					return (FilterSetting)CurrentFilterSetting.Clone();
+					GetFilterSettingFromFile();
 				}
-				GetFilterSettingFromFile();
                 return (FilterSetting)CurrentFilterSetting.Clone();
             }
         }
