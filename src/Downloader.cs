@@ -1034,7 +1034,7 @@ namespace SoftwareUpdateUtility
         /// </returns>
         private string GetLocalServerInfoFilePath()
         {
-            string filePath = Path.Combine(DownloaderWorkDir.WorkDirectory, "systeminfo.xml");
+            string filePath = Path.Combine(DownloaderWorkDir.WorkDirectory, Common.szSystemInfoXMLFileName);
 
             return filePath;
         }
@@ -1050,7 +1050,7 @@ namespace SoftwareUpdateUtility
         /// </remarks>
         private string GetLocalSoftwareInfoFilePath()
         {
-            string filePath = Path.Combine(DownloaderWorkDir.WorkDirectory, "softwareinfo.xml");
+            string filePath = Path.Combine(DownloaderWorkDir.WorkDirectory, Common.szSoftwareInfoXMLFileName);
 
             return filePath;
         }

@@ -119,7 +119,7 @@ namespace SoftwareUpdateUtility
                 }
 
                 var baseUrl = new Uri(url);
-                string requestUrl = "systeminfo.xml";
+                string requestUrl = Common.szSystemInfoXMLFileName;
 
                 var requestUri = new Uri(baseUrl, requestUrl);
 
@@ -158,7 +158,7 @@ namespace SoftwareUpdateUtility
 				string language = SettingUtils.GetLanguageSetting();
 				string folder = CultureResources.GetCultureName(language);
 
-                string requestUrl = date + "/" + folder + "/softwareinfo.xml";
+                string requestUrl = date + "/" + folder + "/" + Common.szSoftwareInfoXMLFileName;
 
                 var requestUri = new Uri(baseUrl, requestUrl);
                 System.Console.WriteLine("URI for SoftwareInfo: " + requestUri.ToString());
@@ -234,7 +234,7 @@ namespace SoftwareUpdateUtility
 			try
 			{
                 // Note: get path from history info dir, so that it is private for users.
-				string path = Path.Combine(DownloaderWorkDir.HistoryInfoDirectory, "privateurlinfo.xml");
+				string path = Path.Combine(DownloaderWorkDir.HistoryInfoDirectory, Common.szPrivateUrlXMLFileName);
 				string str = "GetPrivateUrlInfoFilePath() path: " + path;
 				Console.WriteLine(str);
 				App.Log(LogLevel.Info, TAG, str);

@@ -111,7 +111,7 @@ namespace SoftwareUpdateUtility
 		{
             try
             {
-				string path = Path.Combine(DownloaderWorkDir.FilterSettingDirectory, "filtersetting.xml");
+				string path = Path.Combine(DownloaderWorkDir.FilterSettingDirectory, Common.szFilterSettingXMLFileName);
 				System.Console.WriteLine("GetFilterInfoFilePath() path: " + path);
 
                 return path;

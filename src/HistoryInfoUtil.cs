@@ -173,7 +173,7 @@ namespace SoftwareUpdateUtility
         {
             try
             {
-                string path = Path.Combine(DownloaderWorkDir.HistoryInfoDirectory, "downloadhistory.xml");
+                string path = Path.Combine(DownloaderWorkDir.HistoryInfoDirectory, Common.szHistoryInfoXMLFileName);
 				System.Console.WriteLine("GetHistoryInfoFilePath() path: " + path);
 
                 return path;

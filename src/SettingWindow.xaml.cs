@@ -129,7 +129,7 @@ namespace SoftwareUpdateUtility
 				lnk = wsh.CreateShortcut(startup);
 				lnk.TargetPath = selfpath;
 				// On a logon start the app receives the silent switch.
-				lnk.Arguments = "/silent";
+				lnk.Arguments = App.ARG_SILENT;
 				// 7 is the Windows show-minimized-without-activating value for a shortcut window
 				// style.
 				lnk.WindowStyle = 7;	// 起動時は最小化表示
