@@ -1207,7 +1207,7 @@ namespace SoftwareUpdateUtility
                 {
                     long destDriveFreeSpace = destDriveInfo.TotalFreeSpace;
 
-                    if ((long)destDriveFreeSpace > sumFileSize)
+                    if (destDriveFreeSpace > sumFileSize)
                     {
                         Console.WriteLine(
                             "IsDriveFreeSizeValid() Total: " +
@@ -1597,10 +1597,6 @@ namespace SoftwareUpdateUtility
                             {
                                 isCookieSettingFinished = false;
                             }
-                        }
-                        catch
-                        {
-                            throw;
                         }
                         finally
                         {

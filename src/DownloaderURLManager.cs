@@ -146,14 +146,13 @@ namespace SoftwareUpdateUtility
 
             try
             {
-                string upper = url;
-                string end = upper.Substring(upper.Length - 1);
+                string end = url.Substring(url.Length - 1);
                 if (!end.Equals("/"))
                 {
-                    upper += "/";
+                    url += "/";
                 }
 
-                var baseUrl = new Uri(upper);
+                var baseUrl = new Uri(url);
 
 				string language = SettingUtils.GetLanguageSetting();
 				string folder = CultureResources.GetCultureName(language);

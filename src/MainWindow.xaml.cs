@@ -664,7 +664,7 @@ namespace SoftwareUpdateUtility
             App.Log(LogLevel.Info, MainWindow.TAG, "[SendRequestHistory] Accepted RequestHistory(). History Size = " + list.Count);
             // ToDictionary throws if two history entries share an AppTag, so tags are expected to
             // be unique.
-            this.mHistoryInfoList = list.ToDictionary<HistoryInfo, string, HistoryInfo>(data => data.p_szAppTag, data => data);
+            this.mHistoryInfoList = list.ToDictionary(data => data.p_szAppTag, data => data);
         }
 
         /// <summary>
@@ -1193,7 +1193,7 @@ namespace SoftwareUpdateUtility
             {
                 this.mDispatcherTimer.Stop();
                 // The handler is removed so the discarded timer keeps no reference to this window.
-                this.mDispatcherTimer.Tick -= new System.EventHandler(this.DispatcherTimer_Tick); ;
+                this.mDispatcherTimer.Tick -= new System.EventHandler(this.DispatcherTimer_Tick);
                 this.mDispatcherTimer = null;
             }
             // The previous timer is detached and dropped first, so only one timer can ever tick.
@@ -1201,7 +1201,7 @@ namespace SoftwareUpdateUtility
             // tick because the Tick handler stops the timer.
             this.mDispatcherTimer = new DispatcherTimer(DispatcherPriority.Normal);
             this.mDispatcherTimer.Interval = new System.TimeSpan(0, 30, 0);
-            this.mDispatcherTimer.Tick += new System.EventHandler(this.DispatcherTimer_Tick); ;    
+            this.mDispatcherTimer.Tick += new System.EventHandler(this.DispatcherTimer_Tick);
             this.mDispatcherTimer.Start();
         }
 
