@@ -7,7 +7,7 @@ namespace SoftwareUpdateUtility
     {
         // ダウンロードウィンドウのDataGridのItemsSourceで使用するリストのインデックス
         internal int Index { get; set; }
-        // DLファイルのServerInfoInfoの参照
+        // DLファイルのServerInfoSoftwareの参照
         internal ServerInfoSoftware SoftInfo { get; set; }
         // 格納先の絶対パス指定
         internal string FilePath { get; set; }

@@ -19,7 +19,7 @@ namespace SoftwareUpdateUtility
 		/// the file is missing or the file fails to parse, the list is left unchanged and the
 		/// exception is only written to the console.
 		/// </summary>
-		public static void LoadFromFileAsList<Type>(ref List<Type> list, string strXmlPath)
+		public static void LoadFromFileAsList<T>(ref List<T> list, string strXmlPath)
 		{
 			// XmlからListを生成
 			if (strXmlPath != null)
@@ -30,12 +30,12 @@ namespace SoftwareUpdateUtility
 					FileStream fs = null;
 					try
 					{
-						XmlSerializer serializer = new XmlSerializer(typeof(List<Type>));
+						XmlSerializer serializer = new XmlSerializer(typeof(List<T>));
 
 						fs = new FileStream(strXmlPath, FileMode.Open);
-						        List<Type> works = (List<Type>)serializer.Deserialize(fs);
+						List<T> works = (List<T>)serializer.Deserialize(fs);
 						 
-						foreach (Type entity in works) 
+						foreach (T entity in works) 
 						{
 							list.Add(entity);
 						}
@@ -43,7 +43,7 @@ namespace SoftwareUpdateUtility
 					}
 					catch (System.Exception e)
 					{
-						Console.WriteLine("LoadFromFileAsList<Type>() exception: " + e.ToString());
+						Console.WriteLine("LoadFromFileAsList<T>() exception: " + e.ToString());
 					}
 					finally
 					{
@@ -62,7 +62,7 @@ namespace SoftwareUpdateUtility
 		/// On a missing or unreadable file the value passed in is kept as it was, so callers should
 		/// set a default before calling.
 		/// </summary>
-		public static void LoadFromFile<Type>(ref Type list, string strXmlPath)
+		public static void LoadFromFile<T>(ref T value, string strXmlPath)
 		{
 			// XmlからListを生成
 			if (strXmlPath != null)
@@ -73,15 +73,15 @@ namespace SoftwareUpdateUtility
 					FileStream fs = null;
 					try
 					{
-						XmlSerializer serializer = new XmlSerializer(typeof(Type));
+						XmlSerializer serializer = new XmlSerializer(typeof(T));
 
 						fs = new FileStream(strXmlPath, FileMode.Open);
-						list = (Type)serializer.Deserialize(fs);
+						value = (T)serializer.Deserialize(fs);
 
 					}
 					catch (System.Exception e)
 					{
-						Console.WriteLine("LoadFromFile<Type>() exception: " + e.ToString());
+						Console.WriteLine("LoadFromFile<T>() exception: " + e.ToString());
 					}
 					finally
 					{
